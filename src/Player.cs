@@ -44,6 +44,7 @@ public class Player : MonoBehaviour
     [SerializeField] private bool onIce;
     [SerializeField] private bool prevOnIce;
     private Vector3 prevPosition;
+    private int prevLevel;
 
     private Coroutine interactBufferCR;
     [SerializeField] private float bufferFrames;
@@ -308,6 +309,7 @@ public class Player : MonoBehaviour
         }
 
         prevPosition = transform.position;
+        prevLevel = currentLevel;
 
         //Saves the current monster that the player has selected.
         prevSelectedMonster = selectedMonster;
@@ -362,7 +364,8 @@ public class Player : MonoBehaviour
         selectedMonster = prevSelectedMonster;
         uiManager.SelectMonsterInPartyUI(selectedMonster, true);
 
-        //Moves the camera back to its correct position.
+        //Moves the camera back to the checkpoint's level.
+        currentLevel = prevLevel;
         playerCam.MoveToLevel(currentLevel - 1);
     }
 
@@ -630,22 +633,6 @@ public class Player : MonoBehaviour
 
     void LevelTransition(bool advance, GameObject _finish)
     {
-        // The level number is taken from the finish object's name; for example "Finish3" gives 3
-        // and index 2. The first time each level end is reached, a checkpoint is saved.
-        if (!levelsEntered[GetIntFromString(_finish.name)-1])
-        {
-            // Reaching the level end numbered 3 for the first time adds a party slot.
-            if(GetIntFromString(_finish.name) - 1 == 2)
-            {
-                AddPartySlot();
-            }
-            if(GetIntFromString(_finish.name) == 4)
-            {
-                SceneManager.LoadScene("Complete");
-            }
-            levelsEntered[GetIntFromString(_finish.name) - 1] = true;
-            SaveGameState();
-        }
         // The player advances only through the finish whose number equals currentLevel, and goes
         // back only through the one for currentLevel - 1. For example, with currentLevel 2,
         // "Finish2" stepped onto going up sets currentLevel to 3 and moves the camera to index 2.
@@ -663,6 +650,24 @@ public class Player : MonoBehaviour
             playerCam.MoveToLevel(currentLevel-1);  //Converts it to index in the list of camera coords.
 
             _finish.transform.position += new Vector3(0, -1, 0);
+        }
+
+        // The level number is taken from the finish object's name; for example "Finish3" gives 3
+        // and index 2. The first time each level end is reached, a checkpoint is saved, after the
+        // move, so that it holds the new level and the finish under the player.
+        if (!levelsEntered[GetIntFromString(_finish.name)-1])
+        {
+            // Reaching the level end numbered 3 for the first time adds a party slot.
+            if(GetIntFromString(_finish.name) - 1 == 2)
+            {
+                AddPartySlot();
+            }
+            if(GetIntFromString(_finish.name) == 4)
+            {
+                SceneManager.LoadScene("Complete");
+            }
+            levelsEntered[GetIntFromString(_finish.name) - 1] = true;
+            SaveGameState();
         }
     }
 
