@@ -112,10 +112,7 @@ namespace UnityEngine
         internal Component Clone() => (Component)MemberwiseClone();
     }
 
-    public class Behaviour : Component
-    {
-        public bool enabled = true;
-    }
+    public class Behaviour : Component { public bool enabled = true; }
 
     public class MonoBehaviour : Behaviour
     {
@@ -147,11 +144,7 @@ namespace UnityEngine
 
     public sealed class WaitForFixedUpdate { }
 
-    public sealed class WaitForSeconds
-    {
-        internal readonly float seconds;
-        public WaitForSeconds(float seconds) => this.seconds = seconds;
-    }
+    public sealed class WaitForSeconds { internal readonly float seconds; public WaitForSeconds(float seconds) => this.seconds = seconds; }
 
     /// <summary>World positions only: a child does not follow its parent.</summary>
     public class Transform : Component
@@ -163,10 +156,7 @@ namespace UnityEngine
         public void Rotate(float x, float y, float z) => rotation.euler += new Vector3(x, y, z);
     }
 
-    public class Collider2D : Behaviour
-    {
-        public bool isTrigger;
-    }
+    public class Collider2D : Behaviour { public bool isTrigger; }
 
     public class AudioSource : Behaviour
     {
@@ -175,20 +165,11 @@ namespace UnityEngine
         public void Stop() => isPlaying = false;
     }
 
-    public class Animator : Behaviour
-    {
-        public void SetTrigger(string name) { }
-    }
+    public class Animator : Behaviour { public void SetTrigger(string name) { } }
 
-    public class Sprite : Object
-    {
-        public Sprite(string name) => this.name = name;
-    }
+    public class Sprite : Object { public Sprite(string name) => this.name = name; }
 
-    public class SpriteRenderer : Behaviour
-    {
-        public Sprite sprite;
-    }
+    public class SpriteRenderer : Behaviour { public Sprite sprite; }
 
     public static class Physics2D
     {
@@ -203,14 +184,7 @@ namespace UnityEngine
     public struct Vector3
     {
         public float x, y, z;
-
-        public Vector3(float x, float y, float z)
-        {
-            this.x = x;
-            this.y = y;
-            this.z = z;
-        }
-
+        public Vector3(float x, float y, float z) => (this.x, this.y, this.z) = (x, y, z);
         float magnitude => MathF.Sqrt(x * x + y * y + z * z);
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -237,10 +211,7 @@ namespace UnityEngine
         public static Quaternion Euler(float x, float y, float z) => new Quaternion { euler = new Vector3(x, y, z) };
     }
 
-    public static class Mathf
-    {
-        public static int RoundToInt(float f) => (int)Math.Round(f);
-    }
+    public static class Mathf { public static int RoundToInt(float f) => (int)Math.Round(f); }
 
     public static class Random
     {
@@ -248,10 +219,7 @@ namespace UnityEngine
         public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
     }
 
-    public static class Debug
-    {
-        public static void Log(object message) => Console.Error.WriteLine(message);
-    }
+    public static class Debug { public static void Log(object message) => Console.Error.WriteLine(message); }
 
     public static class Application
     {
@@ -367,23 +335,8 @@ namespace UnityEngine.SceneManagement
     }
 }
 
-namespace UnityEngine.UI
-{
-    public class Image : Behaviour
-    {
-        public Sprite sprite;
-    }
-}
+namespace UnityEngine.UI { public class Image : Behaviour { public Sprite sprite; } }
 
-namespace UnityEngine.Tilemaps
-{
-    public class Tilemap : Behaviour { }
-}
+namespace UnityEngine.Tilemaps { public class Tilemap : Behaviour { } }
 
-namespace TMPro
-{
-    public class TextMeshProUGUI : UnityEngine.Behaviour
-    {
-        public string text;
-    }
-}
+namespace TMPro { public class TextMeshProUGUI : UnityEngine.Behaviour { public string text; } }
