@@ -584,7 +584,9 @@ public class Player : MonoBehaviour
     /// </summary>
     bool CheckIfWalkable(Vector3 worldPosition)
     {
+        playerCollider.enabled = false;
         Collider2D currentHit = Physics2D.OverlapPoint(transform.position);
+        playerCollider.enabled = true;
         Collider2D hit = Physics2D.OverlapPoint(worldPosition);
 
         //If what the player's currently standing on is ice, they want to be against a wall even if what they're trying to move to is a hole.

@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -60,8 +61,9 @@ public class Water : MonoBehaviour, IInteractable {
             hitColliders.Add(Physics2D.OverlapPoint(_waterToFreeze.transform.position + new Vector3(0, 1, 0)));
             hitColliders.Add(Physics2D.OverlapPoint(_waterToFreeze.transform.position + new Vector3(0, -1, 0)));
 
-            // The ice check keeps repeated passes from stacking duplicate ice on the same cell.
-            if (Physics2D.OverlapPoint(this.transform.position).gameObject.tag != "Ice") {
+            // The ice check keeps repeated passes from stacking duplicate ice on the same cell. All
+            // colliders are checked, as the water itself lies on the cell too.
+            if (!Physics2D.OverlapPointAll(this.transform.position).Any(c => c.gameObject.tag == "Ice")) {
                 if (freezeSfx != null) freezeSfx.Play();
                 GameObject.Instantiate(ice, this.transform.position, Quaternion.identity).transform.SetParent(this.transform.parent);
             }
@@ -75,7 +77,7 @@ public class Water : MonoBehaviour, IInteractable {
             // hitColliders is never cleared, so each pass also rechecks neighbours found on
             // earlier passes.
             foreach (Collider2D collider in hitColliders) {
-                if (collider != null && collider.gameObject.tag == "Water") {
+                if (collider != null && collider.gameObject.activeInHierarchy && collider.gameObject.tag == "Water") {
                     noMoreWater = false;
                     collider.gameObject.GetComponent<Water>().StartFreezingOver(collider.gameObject);
                 }

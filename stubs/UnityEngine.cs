@@ -175,10 +175,13 @@ namespace UnityEngine
     {
         /// <summary>The enabled collider on an active object whose unit cell holds the point;
         /// where several do, the lowest z, then the newest.</summary>
-        public static Collider2D OverlapPoint(Vector3 point) => Engine.objects
+        public static Collider2D OverlapPoint(Vector3 point) => OverlapPointAll(point).FirstOrDefault();
+
+        /// <summary>Every such collider, in that order.</summary>
+        public static Collider2D[] OverlapPointAll(Vector3 point) => Engine.objects
             .Where(o => o.activeInHierarchy && Math.Abs(o.transform.position.x - point.x) <= 0.5f && Math.Abs(o.transform.position.y - point.y) <= 0.5f)
             .Select(o => o.GetComponent<Collider2D>()).Where(c => c != null && c.enabled)
-            .OrderBy(c => c.transform.position.z).ThenByDescending(c => c.gameObject.order).FirstOrDefault();
+            .OrderBy(c => c.transform.position.z).ThenByDescending(c => c.gameObject.order).ToArray();
     }
 
     public struct Vector3
