@@ -80,10 +80,10 @@ public class Barrier : MonoBehaviour, IInteractable {
     private Vector3 GetMoveDirection() {
         // Mirrors the player across the barrier: with the player at (1,0) and the barrier at
         // (2,0), the offset is (-1,0) * -2 = (2,0), so the landing is (3,0).
-        Vector3 boulderPosition = (Player.instance.gameObject.transform.position - this.transform.position) * -2;
-        boulderPosition.z = 0;
-        boulderPosition.x = Mathf.RoundToInt(boulderPosition.x);
-        boulderPosition.y = Mathf.RoundToInt(boulderPosition.y);
-        return boulderPosition;
+        Vector3 moveDirection = (Player.instance.gameObject.transform.position - this.transform.position) * -2;
+        moveDirection.z = 0;
+        moveDirection.x = Mathf.RoundToInt(moveDirection.x);
+        moveDirection.y = Mathf.RoundToInt(moveDirection.y);
+        return moveDirection;
     }
 }

@@ -101,11 +101,11 @@ public class Boulder : MonoBehaviour, IInteractable {
     private Vector3 GetMoveDirection() {
         // Direction from the player to the boulder: with the player at (0,0) and the boulder at
         // (1,0), the result is (1,0). The rounding keeps the target on whole-unit cells.
-        Vector3 boulderPosition = (Player.instance.gameObject.transform.position - this.transform.position) * -1;
-        boulderPosition.x = Mathf.RoundToInt(boulderPosition.x);
-        boulderPosition.y = Mathf.RoundToInt(boulderPosition.y);
-        boulderPosition.z = 0;
-        print("Boulder direction: " + boulderPosition);
-        return boulderPosition;
+        Vector3 moveDirection = (Player.instance.gameObject.transform.position - this.transform.position) * -1;
+        moveDirection.x = Mathf.RoundToInt(moveDirection.x);
+        moveDirection.y = Mathf.RoundToInt(moveDirection.y);
+        moveDirection.z = 0;
+        print("Boulder direction: " + moveDirection);
+        return moveDirection;
     }
 }
