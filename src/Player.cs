@@ -461,8 +461,6 @@ public class Player : MonoBehaviour
         {
             if (moveDirection != "" && !readingText && !playerCam.camMoving && !jumping && moveDirections.ContainsKey(moveDirection))
             {
-                float elapsedTime = 0f;
-
                 Vector3 targetPosition = transform.position + moveDirections[moveDirection];
 
                 //Triggers movement animation.
@@ -473,7 +471,7 @@ public class Player : MonoBehaviour
                 }
                 else
                 {
-                    transform.rotation = Quaternion.Euler(0f, 0f, 0f);
+                    transform.rotation = Quaternion.identity;
                 }
 
                 //First time the player moves, since they start at rest, provide a slight delay for fluid movement.
@@ -510,7 +508,6 @@ public class Player : MonoBehaviour
                         {
                             Debug.Log("Moving player");
                             transform.position = Vector3.MoveTowards(transform.position, targetPosition, moveSpeed);
-                            elapsedTime += 0.02f;
                             yield return new WaitForFixedUpdate();
                         }
                         // This marks the player as still if no further step begins within 0.1 s.
