@@ -44,14 +44,12 @@ public class Boulder : MonoBehaviour, IInteractable {
         // Ignores pushes while a slide is running, so two slides never overlap.
         if (isMoving) return;
         if (boulderSfx == null) boulderSfx = GameObject.Find("BoulderSfx").GetComponent<AudioSource>();
-        Vector3 moveDirection = GetMoveDirection();
-        StartCoroutine(MoveBoulder(moveDirection));
+        StartCoroutine(MoveBoulder(GetMoveDirection()));
     }
 
     IEnumerator MoveBoulder(Vector3 moveDirection) {
         bool canMove = true;
         bool onIce = false;
-        float elapsedTime = 0;
         Vector3 targetPosition = this.transform.position + moveDirection;
 
         Collider2D hitCollider = Physics2D.OverlapPoint(targetPosition);
@@ -79,7 +77,6 @@ public class Boulder : MonoBehaviour, IInteractable {
             // Moves boulderSpeed per fixed step until it reaches the target exactly.
             while (this.transform.position != targetPosition) {
                 this.transform.position = Vector3.MoveTowards(this.transform.position, targetPosition, boulderSpeed);
-                elapsedTime += 0.02f;
 
                 this.transform.Rotate(0, 0.12f, 0);
                 yield return new WaitForFixedUpdate();

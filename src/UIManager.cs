@@ -70,8 +70,7 @@ public class UIManager : MonoBehaviour
         int _numActiveSlots = slotImages.Count;
         // originalSlotImages needs more entries than there are unlocked slots. Each image's parent
         // is the Slot object that holds the border.
-        Image img = originalSlotImages[_numActiveSlots];
-        slotImages.Add(img);
+        slotImages.Add(originalSlotImages[_numActiveSlots]);
         slotImages[_numActiveSlots].transform.parent.gameObject.SetActive(true);
     }
 
